@@ -21,6 +21,8 @@ namespace Wellevia.NdtView
 			// The column width is read from user settings here and written back on close, so the
 			// width a user drags to survives between sessions once settings are saved.
 			this.DicomTagsControl.NumberColumnWidth = Properties.Settings.Default.DicomTagNumberColumnWidth;
+			this.Width = Properties.Settings.Default.DicomTagsWindowWidth;
+			this.Height = Properties.Settings.Default.DicomTagsWindowHeight;
 		}
 
 		/// <summary>
@@ -33,6 +35,8 @@ namespace Wellevia.NdtView
 			// Runs on Closed rather than on the Close button, so closing by the title bar also
 			// keeps the width.
 			Properties.Settings.Default.DicomTagNumberColumnWidth = this.DicomTagsControl.NumberColumnWidth;
+			Properties.Settings.Default.DicomTagsWindowWidth = this.Width;
+			Properties.Settings.Default.DicomTagsWindowHeight = this.Height;
 		}
 
 		/// <summary>

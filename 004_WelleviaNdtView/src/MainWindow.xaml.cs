@@ -14,6 +14,13 @@ namespace Wellevia.NdtView
         public MainWindow()
         {
             InitializeComponent();
+            this.Width = Properties.Settings.Default.MainWindowWidth;
+            this.Height = Properties.Settings.Default.MainWindowHeight;
+        }
+
+        private void Window_Closed(object sender, EventArgs e) {
+            Properties.Settings.Default.MainWindowWidth = this.Width;
+            Properties.Settings.Default.MainWindowHeight = this.Height;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e) {
