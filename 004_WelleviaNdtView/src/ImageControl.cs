@@ -54,17 +54,11 @@ namespace Wellevia.NdtView
             set
             {
                 m_Image = value;
+                m_Viewer.Image = (m_Image != null) ? m_Image.Image : null;
                 if (m_Image != null)
                 {
-                    m_Viewer.Image = m_Image.Image;
                     UpdateTransform();
                     UpdateLut();
-                }
-                else
-                {
-                    m_Viewer.Image = null;
-                    m_Viewer.Transform = ImageTransform.Identity;
-                    m_Viewer.Lut = null;
                 }
             }
         }

@@ -34,8 +34,6 @@ namespace Leadtools.Dicom {
         }
 
         internal static DicomDateValue Parse(string text) {
-            // The old form YYYY.MM.DD is read as well.
-            text = text.Replace(".", "");
             DicomDateValue value = new DicomDateValue();
             if (text.Length >= 8) {
                 value.m_Year = int.Parse(text.Substring(0, 4));
@@ -111,8 +109,6 @@ namespace Leadtools.Dicom {
         }
 
         internal static DicomTimeValue Parse(string text) {
-            // The old form HH:MM:SS is read as well.
-            text = text.Replace(":", "");
             DicomTimeValue value = new DicomTimeValue();
             if (text.Length >= 2) {
                 int point = text.IndexOf('.');
