@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using System.Windows.Threading;
 using Wellevia.Imaging;
 using Wellevia.NdtView.Properties;
 using Wellevia.Windows;
@@ -45,8 +46,8 @@ namespace Wellevia.NdtView
             window.VersionInfo = VersionInfo;
             window.Image = new BitmapImage(new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,  "Logo.png")));
             window.Show();
-            // Blocks the UI thread for three seconds while the splash is shown; the splash cannot
-            // repaint during the wait.
+            // Renders the splash, then blocks the UI thread for three seconds while it is shown.
+            window.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { }));
             Thread.Sleep(3000);
 
             // 指定回数未満起動時は、IntroWindow 起動
