@@ -43,15 +43,18 @@ namespace Wellevia.Dicom.Tests {
         public void IsDicomFileProbesSetsWithoutPreambleAndRejectsOtherFiles() {
             DicomDataSet set = new DicomDataSet();
             TestData.Insert(set, DicomTagType.PatientName, "Doe^John");
-            string dicom = TestData.TempFile(), text = TestData.TempFile();
+            string dicom = TestData.TempFile(), text = TestData.TempFile(), zeros = TestData.TempFile();
             try {
                 set.Save(dicom, DicomDataSetSaveFlags.ExplicitVR);
                 File.WriteAllText(text, new string('x', 200));
+                File.WriteAllBytes(zeros, new byte[200]);
                 Assert.True(DicomDataSetExtension.IsDicomFile(dicom));
                 Assert.False(DicomDataSetExtension.IsDicomFile(text));
+                Assert.False(DicomDataSetExtension.IsDicomFile(zeros));
             } finally {
                 File.Delete(dicom);
                 File.Delete(text);
+                File.Delete(zeros);
             }
         }
 
@@ -151,16 +154,21 @@ namespace Wellevia.Dicom.Tests {
             TestData.Insert(set, DicomTagType.PixelData, new byte[16]);
             DicomElement sequence = set.InsertElement(DicomTagType.ReferencedImageSequence);
             set.SetStringValue(set.InsertChildElement(set.InsertChildElement(sequence, DicomTagType.Item), DicomTagType.ReferencedSOPInstanceUID), "1.2.3");
+            DicomElement at = set.InsertElement(0x00091010L, DicomVRType.AT);
+            set.SetShortValue(at, new short[] { 0x0028, 0x0010 }, 2);
 
+            Assert.Equal(1, set.GetElementValueCount(at));
             Assert.Equal(new[] {
                 "0008:1030 (Study Description) = ... (150 bytes)",
                 "0008:1140 (Referenced Image Sequence) = [Sequence]",
+                "0009:1010 = 0028:0010",
                 "0010:0010 (Patient's Name) = Doe^John" }, set.ToStringArray());
             Assert.Equal(new[] {
                 "0008:1030 (Study Description) = ... (150 bytes)",
                 "0008:1140 (Referenced Image Sequence) = [Sequence]",
                 " fffe:e000 (Item) = ",
                 "  0008:1155 (Referenced SOP Instance UID) = 1.2.3",
+                "0009:1010 = 0028:0010",
                 "0010:0010 (Patient's Name) = Doe^John" }, set.ToStringArray(true));
         }
     }

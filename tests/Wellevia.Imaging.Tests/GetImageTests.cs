@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Leadtools;
 using Leadtools.Dicom;
 using Wellevia.Dicom;
@@ -51,17 +52,20 @@ namespace Wellevia.Imaging.Tests {
             }
         }
 
+        // Unsigned pixels keep their value after a rescale turns an earlier one negative.
         [Theory]
-        [InlineData(DicomGetImageFlags.AutoApplyModalityLut, true, -800, 200)]
-        [InlineData(DicomGetImageFlags.None, false, 100, 600)]
-        public void ModalityLutRescalesIntoASignedImage(DicomGetImageFlags flags, bool signed, int min, int max) {
-            using (var set = MakeDataSet(1, 2, 16, new[] {100, 600}, DicomTagType.RescaleSlope, 2.0,
-                DicomTagType.RescaleIntercept, -1000.0))
+        [InlineData(DicomGetImageFlags.AutoApplyModalityLut, 16, 2.0, -1000.0, new[] {100, 600}, true, new[] {-800, 200})]
+        [InlineData(DicomGetImageFlags.None, 16, 2.0, -1000.0, new[] {100, 600}, false, new[] {100, 600})]
+        [InlineData(DicomGetImageFlags.AutoApplyModalityLut, 12, 1.0, -1024.0, new[] {0, 4095, 2048}, true, new[] {-1024, 3071, 1024})]
+        public void ModalityLutRescalesIntoASignedImage(DicomGetImageFlags flags, int bitsStored, double slope,
+            double intercept, int[] stored, bool signed, int[] expected) {
+            using (var set = MakeDataSet(1, stored.Length, 16, stored, DicomTagType.BitsStored, bitsStored,
+                DicomTagType.RescaleSlope, slope, DicomTagType.RescaleIntercept, intercept))
             using (var image = set.GetImage(null, 0, 0, RasterByteOrder.Bgr, flags)) {
                 Assert.Equal(signed, image.Signed);
-                Assert.Equal(new[] {min, max}, ReadRow(image, 0));
-                Assert.Equal(min, image.MinValue);
-                Assert.Equal(max, image.MaxValue);
+                Assert.Equal(expected, ReadRow(image, 0));
+                Assert.Equal(expected.Min(), image.MinValue);
+                Assert.Equal(expected.Max(), image.MaxValue);
             }
         }
 

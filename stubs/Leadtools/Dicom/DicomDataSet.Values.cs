@@ -48,6 +48,13 @@ namespace Leadtools.Dicom {
                 bool single = vr == DicomVRType.LT || vr == DicomVRType.ST || vr == DicomVRType.UT || vr == DicomVRType.UR;
                 return Array.ConvertAll(single ? new string[] { text } : text.Split('\\'), t => t.TrimEnd(' ', '\0'));
             }
+            if (vr == DicomVRType.AT) {
+                // Each value is one tag, group then element.
+                double[] halves = GetNumbers(element);
+                string[] tags = new string[halves.Length / 2];
+                for (int i = 0; i < tags.Length; i++) tags[i] = String.Format("{0:x4}:{1:x4}", (int)halves[2 * i], (int)halves[2 * i + 1]);
+                return tags;
+            }
             if (GetNumberSize(vr) > 0) {
                 return Array.ConvertAll(GetNumbers(element), v => v.ToString(CultureInfo.InvariantCulture));
             }
@@ -154,7 +161,13 @@ namespace Leadtools.Dicom {
             int size = GetNumberSize(element.VR);
             if (size == 0) {
                 string[] texts = new string[count];
-                for (int i = 0; i < count; i++) texts[i] = values[i].ToString(CultureInfo.InvariantCulture);
+                for (int i = 0; i < count; i++) {
+                    texts[i] = values[i].ToString(CultureInfo.InvariantCulture);
+                    // A DS value holds at most 16 characters.
+                    for (int digits = 15; texts[i].Length > 16; digits--) {
+                        texts[i] = values[i].ToString("G" + digits, CultureInfo.InvariantCulture);
+                    }
+                }
                 return SetValue(element, m_DefaultEncoding.GetBytes(String.Join("\\", texts)));
             }
             byte[] value = new byte[count * size];

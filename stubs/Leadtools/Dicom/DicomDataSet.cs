@@ -64,17 +64,17 @@ namespace Leadtools.Dicom {
         }
 
         public DicomElement FindFirstElement(DicomElement element, DicomTagType tag, bool tree) {
-            return Find(GetFirstElement(element, true, true), (long)tag);
+            return Find(GetFirstElement(element, true, true), (long)tag, tree);
         }
 
         public DicomElement FindFirstElement(DicomElement element, long userTag, bool tree) {
-            return Find(GetFirstElement(element, true, true), userTag);
+            return Find(GetFirstElement(element, true, true), userTag, tree);
         }
 
-        // Pre-order search of a level and the sequences under it.
-        private static DicomElement Find(DicomElement first, long code) {
+        // Pre-order search of a level, and with tree the sequences under it.
+        private static DicomElement Find(DicomElement first, long code, bool tree) {
             for (DicomElement e = first; e != null; e = e.m_Next) {
-                DicomElement found = (e.m_Code == code) ? e : Find(e.m_Child, code);
+                DicomElement found = (e.m_Code == code) ? e : tree ? Find(e.m_Child, code, true) : null;
                 if (found != null) return found;
             }
             return null;
@@ -200,7 +200,8 @@ namespace Leadtools.Dicom {
 
         /// <summary>
         /// Appends the elements read up to end, or up to a delimiter, to parent's level. Tags must
-        /// rise within a level. With metaOnly it stops at the first group other than 0002.
+        /// rise strictly within a level, items aside. With metaOnly it stops at the first group
+        /// other than 0002.
         /// </summary>
         private void ReadLevel(Reader reader, DicomElement parent, long end, bool metaOnly) {
             DicomElement last = GetFirst(parent);
@@ -229,7 +230,7 @@ namespace Leadtools.Dicom {
                 if (length == m_Undefined && vr != DicomVRType.SQ && code != (long)DicomTagType.Item) {
                     throw new NotSupportedException("Encapsulated values are not supported");
                 }
-                if (last != null && code < last.m_Code) throw new InvalidDataException("Not a DICOM data set");
+                if (last != null && code <= last.m_Code && code != (long)DicomTagType.Item) throw new InvalidDataException("Not a DICOM data set");
 
                 DicomElement element = new DicomElement(code, vr, IsPrivate(code) ? code : 0) { m_Parent = parent };
                 if (last != null) {
