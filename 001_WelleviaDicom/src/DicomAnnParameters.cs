@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Leadtools.Annotations;
 using Leadtools.Dicom;
@@ -9,7 +10,7 @@ namespace Wellevia.Dicom
     public class DicomAnnParameters
     {
         private DicomPrivateTagBlock m_TagBlock;
-        private BinaryFormatter m_Formatter = new BinaryFormatter();
+        private BinaryFormatter m_Formatter = new BinaryFormatter { Binder = new AnnObjectBinder() };
 
         public DicomAnnParameters(DicomDataSet set)
         {
@@ -98,6 +99,29 @@ namespace Wellevia.Dicom
                 {
                     m_TagBlock.DicomDataSet.SetShortValue(element, (short)(value.Value ? 1 : 0));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Lets the formatter create only annotation objects, the annotation library's own types
+        /// and plain values, so the stored bytes cannot make it create any other type.
+        /// </summary>
+        private class AnnObjectBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(typeName + ", " + assemblyName);
+                var element = type;
+                while (element != null && element.IsArray)
+                {
+                    element = element.GetElementType();
+                }
+                if (element == null || !(typeof(AnnObject).IsAssignableFrom(element) || element.Assembly == typeof(AnnObject).Assembly
+                    || element.IsPrimitive || element.IsEnum || element == typeof(string)))
+                {
+                    throw new SerializationException("Not an annotation type: " + typeName);
+                }
+                return type;
             }
         }
     }

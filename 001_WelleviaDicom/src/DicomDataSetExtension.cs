@@ -47,10 +47,10 @@ namespace Wellevia.Dicom {
         /// occurs anywhere in srcSet is deleted first, then all of srcSet is copied in.
         /// </summary>
         public static void Copy(this DicomDataSet set, DicomDataSet srcSet) {
-            // Elements are deleted while walking the same list. The next element is taken from the
-            // current one after it may have been deleted, so this loop relies on the library
-            // tolerating that.
-            for (DicomElement src = set.GetFirstElement(null, true, true); src != null; src = set.GetNextElement(src, true, true)) {
+            // Elements are deleted while walking the same list, so the next element is taken
+            // before the current one may be deleted.
+            for (DicomElement src = set.GetFirstElement(null, true, true), next; src != null; src = next) {
+                next = set.GetNextElement(src, true, true);
                 // A non-zero UserTag means the element was created with a raw numeric tag, for
                 // example a private tag, so it is matched on that value instead of Tag.
                 DicomElement dst = (src.UserTag == 0) ? srcSet.FindFirstElement(null, src.Tag, true) : srcSet.FindFirstElement(null, (long)src.UserTag, true);

@@ -6,7 +6,7 @@ using Leadtools.Dicom;
 namespace Wellevia.Dicom {
     #region DicomPrivateTagBlock
     /// <summary>
-    /// A private creator block. An odd group holds creator strings in elements 0x10 to 0xFE, and
+    /// A private creator block. An odd group holds creator strings in elements 0x10 to 0xFF, and
     /// creator element xx reserves tags gggg,xx00 to gggg,xxFF. Offsets are added to that base.
     /// </summary>
     public class DicomPrivateTagBlock {
@@ -68,12 +68,11 @@ namespace Wellevia.Dicom {
         #region Private methods
         private void InitializeBase() {
             int group16 = (Group << 16);
-            // The scan stops at the first free creator slot, so a creator placed after a gap is
-            // not found. The loop also ends before 0xFF, so slot 0xFF is never checked.
-            for (int i = 0x10; i < 0xFF; ++i) {
+            // Free creator slots are passed over, so a creator placed after a gap is found too.
+            for (int i = 0x10; i <= 0xFF; ++i) {
                 DicomElement element = DicomDataSetExtension.FindFirstElement(DicomDataSet, group16 | i);
                 if (element == null) {
-                    break;
+                    continue;
                 } else {
                     string value = DicomDataSetExtension.GetStringValue(DicomDataSet, element);
                     if (value != null) {
@@ -93,9 +92,9 @@ namespace Wellevia.Dicom {
 
         private void CreateBase() {
             int group16 = (Group << 16);
-            // Uses the first free slot, which is where InitializeBase's scan stops. It assumes the
-            // identifier is not already present, as InitializeBase found no match.
-            for (int i = 0x10; i < 0xFF; ++i) {
+            // Uses the first free slot. It assumes the identifier is not already present, as
+            // InitializeBase found no match.
+            for (int i = 0x10; i <= 0xFF; ++i) {
                 DicomElement element = DicomDataSetExtension.FindFirstElement(DicomDataSet, group16 | i);
                 if (element == null) {
                     element = DicomDataSetExtension.InsertElement(DicomDataSet, group16 | i, DicomVRType.LO);

@@ -17,7 +17,7 @@ namespace Wellevia.Dicom
         {
             var guid = Guid.NewGuid();
             byte[] bytes = guid.ToByteArray();
-            ulong suffix = BitConverter.ToUInt64(bytes, 0) | BitConverter.ToUInt64(bytes, 8);
+            ulong suffix = BitConverter.ToUInt64(bytes, 0) ^ BitConverter.ToUInt64(bytes, 8);
             
             return CreateUid(DateTime.Today.ToString("yyyyMMdd") + "." + suffix);
         }

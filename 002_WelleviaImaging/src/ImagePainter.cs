@@ -218,96 +218,100 @@ namespace Wellevia.Imaging {
             BitmapData bitmapData = m_Bitmap.LockBits(new Rectangle(0, 0, m_Bitmap.Width, m_Bitmap.Height),
                 ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
 
-            var srcSize = new IppiSize(image.Width, image.Height);
-            var dstSize = new IppiSize(bitmapData.Width, bitmapData.Height);
-            var dstRect = new IppiRect(0, 0, bitmapData.Width, bitmapData.Height);
+            // The bits are unlocked however the native calls end, or later paints could not lock them.
+            try {
+                var srcSize = new IppiSize(image.Width, image.Height);
+                var dstSize = new IppiSize(bitmapData.Width, bitmapData.Height);
+                var dstRect = new IppiRect(0, 0, bitmapData.Width, bitmapData.Height);
 
-            // Source region in image pixels that the bitmap covers, found by undoing scale and
-            // offset.
-            var srcRect = new IppiRect((int) Math.Round(-offset.X/scaleFactor),
-                (int) Math.Round(-offset.Y/scaleFactor), (int) Math.Round(bitmapData.Width/scaleFactor),
-                (int) Math.Round(bitmapData.Height/scaleFactor));
+                // Source region in image pixels that the bitmap covers, found by undoing scale and
+                // offset.
+                var srcRect = new IppiRect((int) Math.Round(-offset.X/scaleFactor),
+                    (int) Math.Round(-offset.Y/scaleFactor), (int) Math.Round(bitmapData.Width/scaleFactor),
+                    (int) Math.Round(bitmapData.Height/scaleFactor));
 
-            int sizeOfPixel = (image.BitsPerPixel + 7)/8;
+                int sizeOfPixel = (image.BitsPerPixel + 7)/8;
 
-            int size;
-            // Only 3-byte pixels use three channels; 1- and 2-byte images are grey.
-            int statusCode = ippiResizeGetBufSize(srcRect, dstRect, (sizeOfPixel == 3) ? 3 : 1, interpolation, out size);
-            CheckStatusCode(statusCode);
+                int size;
+                // Only 3-byte pixels use three channels; 1- and 2-byte images are grey.
+                int statusCode = ippiResizeGetBufSize(srcRect, dstRect, (sizeOfPixel == 3) ? 3 : 1, interpolation, out size);
+                CheckStatusCode(statusCode);
 
-            // The work buffer only grows and is reused while large enough.
-            if (m_TempBuffer == null) m_TempBuffer = new UnmanagedBuffer(size);
-            else if (m_TempBuffer.Length < size) {
-                m_TempBuffer.Dispose();
-                m_TempBuffer = new UnmanagedBuffer(size);
-            }
+                // The work buffer only grows and is reused while large enough.
+                if (m_TempBuffer == null) m_TempBuffer = new UnmanagedBuffer(size);
+                else if (m_TempBuffer.Length < size) {
+                    m_TempBuffer.Dispose();
+                    m_TempBuffer = new UnmanagedBuffer(size);
+                }
 
-            // Sizes other than 1, 2 or 3 bytes match no case and leave the bitmap unpainted.
-            switch (sizeOfPixel) {
-                case 1:
-                    statusCode = ippiResizeSqrPixel_8u_C1R((byte*) image.Data.ToPointer(), srcSize, image.BytesPerLine,
-                        srcRect, (byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride, dstRect, scaleFactor,
-                        scaleFactor, offset.X, offset.Y, interpolation, (byte*) m_TempBuffer.Pointer);
-                    CheckStatusCode(statusCode);
-                    // A grey value is copied into all three channels to fill the 24-bit RGB
-                    // bitmap.
-                    statusCode = ippiDup_8u_C1C3R((byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
-                        (byte*) bitmapData.Scan0, bitmapData.Stride, dstSize);
-                    CheckStatusCode(statusCode);
-                    break;
-                case 3:
-                    statusCode = ippiResizeSqrPixel_8u_C3R((byte*) image.Data.ToPointer(), srcSize, image.BytesPerLine,
-                        srcRect, (byte*) bitmapData.Scan0, bitmapData.Stride, dstRect, scaleFactor, scaleFactor,
-                        offset.X, offset.Y, interpolation, (byte*) m_TempBuffer.Pointer);
-                    CheckStatusCode(statusCode);
-                    break;
-                case 2:
-                    if (image.Signed) {
-                        statusCode = ippiResizeSqrPixel_16s_C1R((short*) image.Data.ToPointer(), srcSize,
-                            image.BytesPerLine, srcRect, (short*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
-                            dstRect, scaleFactor, scaleFactor, offset.X, offset.Y, interpolation,
-                            (byte*) m_TempBuffer.Pointer);
+                // Sizes other than 1, 2 or 3 bytes match no case and leave the bitmap unpainted.
+                switch (sizeOfPixel) {
+                    case 1:
+                        statusCode = ippiResizeSqrPixel_8u_C1R((byte*) image.Data.ToPointer(), srcSize, image.BytesPerLine,
+                            srcRect, (byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride, dstRect, scaleFactor,
+                            scaleFactor, offset.X, offset.Y, interpolation, (byte*) m_TempBuffer.Pointer);
                         CheckStatusCode(statusCode);
-
-                        // The window maps Low..High linearly onto 0..255; values below Low become
-                        // 0 and above High 255, or the reverse when inverted.
-                        statusCode = ippiLUT_Linear_16s_C1IR((short*) m_RescaleBuffer.Pointer,
-                            m_RescaleBuffer.Stride, dstSize, GetLutValues(lut), GetLutLevels(lut, true), 4);
-                        CheckStatusCode(statusCode);
-
-                        // Narrows in place over the same buffer after the LUT has left only values
-                        // up to 255.
-                        statusCode = ippiConvert_16u8u_C1R((ushort*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
-                            (byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride, dstSize);
-                        CheckStatusCode(statusCode);
-
+                        // A grey value is copied into all three channels to fill the 24-bit RGB
+                        // bitmap.
                         statusCode = ippiDup_8u_C1C3R((byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
                             (byte*) bitmapData.Scan0, bitmapData.Stride, dstSize);
                         CheckStatusCode(statusCode);
-                    }
-                    else {
-                        statusCode = ippiResizeSqrPixel_16u_C1R((ushort*) image.Data.ToPointer(), srcSize,
-                            image.BytesPerLine, srcRect, (ushort*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
-                            dstRect, scaleFactor, scaleFactor, offset.X, offset.Y, interpolation,
-                            (byte*) m_TempBuffer.Pointer);
+                        break;
+                    case 3:
+                        statusCode = ippiResizeSqrPixel_8u_C3R((byte*) image.Data.ToPointer(), srcSize, image.BytesPerLine,
+                            srcRect, (byte*) bitmapData.Scan0, bitmapData.Stride, dstRect, scaleFactor, scaleFactor,
+                            offset.X, offset.Y, interpolation, (byte*) m_TempBuffer.Pointer);
                         CheckStatusCode(statusCode);
+                        break;
+                    case 2:
+                        if (image.Signed) {
+                            statusCode = ippiResizeSqrPixel_16s_C1R((short*) image.Data.ToPointer(), srcSize,
+                                image.BytesPerLine, srcRect, (short*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
+                                dstRect, scaleFactor, scaleFactor, offset.X, offset.Y, interpolation,
+                                (byte*) m_TempBuffer.Pointer);
+                            CheckStatusCode(statusCode);
 
-                        statusCode = ippiLUT_Linear_16u_C1IR((ushort*) m_RescaleBuffer.Pointer,
-                            m_RescaleBuffer.Stride, dstSize, GetLutValues(lut), GetLutLevels(lut, false), 4);
-                        CheckStatusCode(statusCode);
+                            // The window maps Low..High linearly onto 0..255; values below Low become
+                            // 0 and above High 255, or the reverse when inverted.
+                            statusCode = ippiLUT_Linear_16s_C1IR((short*) m_RescaleBuffer.Pointer,
+                                m_RescaleBuffer.Stride, dstSize, GetLutValues(lut), GetLutLevels(lut, true), 4);
+                            CheckStatusCode(statusCode);
 
-                        statusCode = ippiConvert_16u8u_C1R((ushort*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
-                            (byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride, dstSize);
-                        CheckStatusCode(statusCode);
+                            // Narrows in place over the same buffer after the LUT has left only values
+                            // up to 255.
+                            statusCode = ippiConvert_16u8u_C1R((ushort*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
+                                (byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride, dstSize);
+                            CheckStatusCode(statusCode);
 
-                        statusCode = ippiDup_8u_C1C3R((byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
-                            (byte*) bitmapData.Scan0, bitmapData.Stride, dstSize);
-                        CheckStatusCode(statusCode);
-                    }
-                    break;
+                            statusCode = ippiDup_8u_C1C3R((byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
+                                (byte*) bitmapData.Scan0, bitmapData.Stride, dstSize);
+                            CheckStatusCode(statusCode);
+                        }
+                        else {
+                            statusCode = ippiResizeSqrPixel_16u_C1R((ushort*) image.Data.ToPointer(), srcSize,
+                                image.BytesPerLine, srcRect, (ushort*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
+                                dstRect, scaleFactor, scaleFactor, offset.X, offset.Y, interpolation,
+                                (byte*) m_TempBuffer.Pointer);
+                            CheckStatusCode(statusCode);
+
+                            statusCode = ippiLUT_Linear_16u_C1IR((ushort*) m_RescaleBuffer.Pointer,
+                                m_RescaleBuffer.Stride, dstSize, GetLutValues(lut), GetLutLevels(lut, false), 4);
+                            CheckStatusCode(statusCode);
+
+                            statusCode = ippiConvert_16u8u_C1R((ushort*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
+                                (byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride, dstSize);
+                            CheckStatusCode(statusCode);
+
+                            statusCode = ippiDup_8u_C1C3R((byte*) m_RescaleBuffer.Pointer, m_RescaleBuffer.Stride,
+                                (byte*) bitmapData.Scan0, bitmapData.Stride, dstSize);
+                            CheckStatusCode(statusCode);
+                        }
+                        break;
+                }
             }
-
-            m_Bitmap.UnlockBits(bitmapData);
+            finally {
+                m_Bitmap.UnlockBits(bitmapData);
+            }
         }
 
         static int[] GetLutValues(ImageLut lut) {

@@ -58,14 +58,16 @@ namespace Wellevia.Imaging {
             // Clipping to the image keeps Clone inside its bounds; an empty overlap returns below.
             r.Intersect(new Rectangle(0, 0, Parent.Image.Width, Parent.Image.Height));
 
-            Rectangle client = Rectangle.Truncate(r);
+            // Whole pixels covering the visible part, which is then drawn where they lie.
+            Rectangle client = Rectangle.FromLTRB((int) Math.Floor(r.Left), (int) Math.Floor(r.Top),
+                (int) Math.Ceiling(r.Right), (int) Math.Ceiling(r.Bottom));
             if (client.Width == 0 || client.Height == 0) return;
 
             // Only the visible part is copied, so the painter resizes a small image instead of the
             // whole picture.
             using (var image = Parent.Image.Clone(client)) {
-                p1 = ImageToClient(r.Location);
-                p2 = ImageToClient(r.Location + r.Size);
+                p1 = ImageToClient(client.Location);
+                p2 = ImageToClient(client.Location + client.Size);
 
                 r = new RectangleF(Math.Min(p1.X, p2.X), Math.Min(p1.Y, p2.Y), Math.Abs(p1.X - p2.X),
                     Math.Abs(p1.Y - p2.Y));

@@ -14,11 +14,12 @@ namespace Wellevia.Windows
         private static Regex m_Regex = new Regex(@"^([A-Za-z_][A-Za-z_0-9]*)\(([A-Za-z_][A-Za-z_0-9]*)\)$");
 
         /// <summary>
-        /// Both attached properties call this, so setting either one applies the text again.
+        /// Both attached properties call this, so setting either one applies the text again. Without
+        /// Text there is nothing to apply yet.
         /// </summary>
         private static void OnTextChanged(DependencyObject obj)
         {
-            Match match = m_Regex.Match(GetText(obj));
+            Match match = m_Regex.Match(GetText(obj) ?? string.Empty);
             if (match.Success)
             {
                 var resource = FindResource(match.Groups[2].Value);

@@ -21,12 +21,12 @@ namespace Wellevia.NdtView
         {
             // 引数の追加分を初期化
             this.DicomDataSet = set;
+            // Throws if the dataset has no BitsStored value, because .Value is read without a
+            // check; it is read before decoding, so no decoded image is left behind.
+            short bitsStored = set.GetShortValue(set.FindFirstElement(DicomTagType.BitsStored)).Value;
             // The modality LUT is applied while decoding, so pixel values and window settings
             // share one scale.
             this.Image = set.GetImage(null, 0, 0, RasterByteOrder.Bgr, DicomGetImageFlags.AutoApplyModalityLut);
-            // Throws if the dataset has no BitsStored value, because .Value is read without a
-            // check.
-            short bitsStored = set.GetShortValue(set.FindFirstElement(DicomTagType.BitsStored)).Value;
             this.Lut = new ImageLutEx(bitsStored);
             // The tag read is BitsStored, not HighBit; datasets of 8 bits or fewer get the
             // full-range default window instead of the stored one.

@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Leadtools.Annotations;
 using Leadtools.Dicom;
 using Xunit;
@@ -7,6 +10,16 @@ namespace Wellevia.Dicom.Tests {
     [Serializable]
     public class TestAnnObject : AnnObject {
         public string Text;
+    }
+
+    [Serializable]
+    public class TestNote {
+        public static bool Read;
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context) {
+            Read = true;
+        }
     }
 
     public class DicomParametersTests {
@@ -70,6 +83,18 @@ namespace Wellevia.Dicom.Tests {
             ann.SetAnnObjects(new AnnObject[0]);
             Assert.False(ann.HasAnnContainer);
             Assert.Null(ann.GetAnnObjects());
+        }
+
+        [Fact]
+        public void AnnObjectsOfOtherTypesAreNotRead() {
+            DicomDataSet set = new DicomDataSet();
+            using (MemoryStream stream = new MemoryStream()) {
+                new BinaryFormatter().Serialize(stream, new TestNote());
+                DicomPrivateTagBlock block = new DicomPrivateTagBlock(set, 0x2d, "WELLEVIA_ANN_PARAMETERS");
+                set.SetBinaryValue(block.CreateElement(0, DicomVRType.OB), stream.ToArray());
+            }
+            Assert.Null(new DicomAnnParameters(set).GetAnnObjects());
+            Assert.False(TestNote.Read);
         }
     }
 }

@@ -57,5 +57,20 @@ namespace Wellevia.Imaging.Tests {
             ImagePainter.Threads = 2;
             Assert.Equal(2, ImagePainter.Threads);
         }
+
+        [Fact]
+        public void PaintsAgainAfterANativeError() {
+            using (var image = MakeImage(8, false, 1, 200))
+            using (var bitmap = new Bitmap(1, 1))
+            using (var graphics = Graphics.FromImage(bitmap))
+            using (var painter = new ImagePainter()) {
+                // Zoomed four times, the one-pixel client holds less than half an image pixel.
+                Assert.Throws<InvalidOperationException>(() => painter.Paint(image, new ImageTransform {ScaleFactor = 4},
+                    new ImageLut(), graphics, new Rectangle(0, 0, 1, 1), ImagePainter.IppiInterp.IPPI_INTER_NN));
+                painter.Paint(image, ImageTransform.Identity, new ImageLut(), graphics, new Rectangle(0, 0, 1, 1),
+                    ImagePainter.IppiInterp.IPPI_INTER_NN);
+                Assert.Equal(200, bitmap.GetPixel(0, 0).R);
+            }
+        }
     }
 }

@@ -76,6 +76,13 @@ namespace Wellevia.Imaging.Tests {
                         Assert.Equal(40, bitmap.GetPixel(35, 5).R);
                         Assert.Equal(160, bitmap.GetPixel(35, 35).R);
                     }
+                    // Two pixels further it covers image x 6.4..10.4, y 8.4..12.4.
+                    magnifier.Location = new Point(32, 32);
+                    using (var bitmap = Draw(magnifier)) {
+                        for (int y = 0; y < 40; y += 3) { var sb = new System.Text.StringBuilder(); for (int x = 0; x < 40; x += 2) sb.Append(bitmap.GetPixel(x, y).R.ToString().PadLeft(4)); Console.Error.WriteLine(sb); }
+                        Assert.Equal(80, bitmap.GetPixel(38, 5).R);
+                        Assert.Equal(240, bitmap.GetPixel(38, 18).R);
+                    }
                 }
             });
         }

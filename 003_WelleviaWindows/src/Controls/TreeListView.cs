@@ -44,8 +44,9 @@ namespace Wellevia.Windows.Controls
             // Needs at least one column, or the indexer throws. The first column's
             // DisplayMemberBinding is kept in FirstColumnBinding and then cleared, because
             // DisplayMemberBinding takes precedence over CellTemplate and would hide the template.
+            // A later Loaded finds it cleared and keeps the binding saved before.
             GridViewColumn col = m_Columns[0];
-            FirstColumnBinding = col.DisplayMemberBinding;
+            FirstColumnBinding = col.DisplayMemberBinding ?? FirstColumnBinding;
             col.DisplayMemberBinding = null;
             col.CellTemplate = (DataTemplate)FindResource("FirstColumnCellTemplate");
  

@@ -52,9 +52,6 @@ namespace Leadtools.Dicom {
             return GetFirst((element != null) ? element.m_Parent : null);
         }
 
-        /// <summary>
-        /// A deleted element keeps its link, so this still gives the element that followed it.
-        /// </summary>
         public DicomElement GetNextElement(DicomElement element, bool tree, bool head) {
             return element.m_Next;
         }
@@ -114,18 +111,22 @@ namespace Leadtools.Dicom {
             return element;
         }
 
+        /// <summary>
+        /// A deleted element is out of the set and no longer leads to the element that followed it.
+        /// </summary>
         public void DeleteElement(DicomElement element) {
             DicomElement first = GetFirst(element.m_Parent);
             if (first == element) {
                 SetFirst(element.m_Parent, element.m_Next);
-                return;
-            }
-            for (DicomElement e = first; e != null; e = e.m_Next) {
-                if (e.m_Next == element) {
-                    e.m_Next = element.m_Next;
-                    return;
+            } else {
+                for (DicomElement e = first; e != null; e = e.m_Next) {
+                    if (e.m_Next == element) {
+                        e.m_Next = element.m_Next;
+                        break;
+                    }
                 }
             }
+            element.m_Next = null;
         }
 
         /// <summary>
