@@ -87,8 +87,7 @@ namespace Wellevia.Dicom
             {
                 var element = m_TagBlock.FindElement(1);
                 short? value = element != null ? m_TagBlock.DicomDataSet.GetShortValue(element) : null;
-                int? intValue = value;
-                return intValue.HasValue ? value != 0 : (bool?)null;
+                return value.HasValue ? value != 0 : (bool?)null;
             }
             set
             {

@@ -23,8 +23,7 @@ namespace Wellevia.Dicom
             {
                 var element = m_TagBlock.FindElement(0);
                 short? value = element != null ? m_TagBlock.DicomDataSet.GetShortValue(element) : null;
-                int? intValue = value;
-                return intValue.HasValue ? value != 0 : (bool?)null;
+                return value.HasValue ? value != 0 : (bool?)null;
             }
             set
             {
@@ -65,8 +64,7 @@ namespace Wellevia.Dicom
                 var element = m_TagBlock.FindElement(2);
                 if (element == null)
                     return null;
-                double? value = m_TagBlock.DicomDataSet.GetDoubleValue(element);
-                return value != null ? (double)value.Value : (double?)null;
+                return m_TagBlock.DicomDataSet.GetDoubleValue(element);
             }
             set
             {
@@ -87,8 +85,7 @@ namespace Wellevia.Dicom
                 var element = m_TagBlock.FindElement(3);
                 if (element == null)
                     return null;
-                double? value = m_TagBlock.DicomDataSet.GetDoubleValue(element);
-                return value != null ? (double)value.Value : (double?)null;
+                return m_TagBlock.DicomDataSet.GetDoubleValue(element);
             }
             set
             {
@@ -109,8 +106,7 @@ namespace Wellevia.Dicom
                 var element = m_TagBlock.FindElement(4);
                 if (element == null)
                     return null;
-                double? value = m_TagBlock.DicomDataSet.GetDoubleValue(element);
-                return value != null ? (double)value.Value : (double?)null;
+                return m_TagBlock.DicomDataSet.GetDoubleValue(element);
             }
             set
             {
