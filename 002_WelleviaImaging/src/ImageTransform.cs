@@ -100,10 +100,9 @@ namespace Wellevia.Imaging {
             bounds.Offset((viewport.Width - bounds.Width) / 2, (viewport.Height - bounds.Height) / 2);
 
             if (Offset != PointF.Empty) {
-                var point = Offset;
                 // Offset is in image pixels at fit size, so it is multiplied by k and not by
                 // ScaleFactor.
-                bounds.Offset(point.X * k, Offset.Y * k);
+                bounds.Offset(Offset.X * k, Offset.Y * k);
             }
 
             return bounds;
