@@ -26,7 +26,7 @@ namespace Wellevia.Windows
             // to Loaded.
             if ( comboBox.Template == null )
             {
-                comboBox.Loaded += comboBox_Loaded;
+                comboBox.Loaded += comboBox_LoadedForMaxLength;
                 return;
             }
             // If the template has no text box with this name, the value is not applied.
@@ -34,13 +34,13 @@ namespace Wellevia.Windows
             if ( textBox != null ) { textBox.MaxLength = newValue; }
         }
 
-        private static void comboBox_Loaded( object sender, RoutedEventArgs e )
+        private static void comboBox_LoadedForMaxLength( object sender, RoutedEventArgs e )
         {
             ComboBox comboBox = ( ComboBox ) e.Source;
             // Reads the current value, so the last value set before loading wins.
             OnMaxLengthChanged( comboBox, GetMaxLength( comboBox ) );
             // Detached so that later Loaded events do not apply the value again.
-            comboBox.Loaded -= comboBox_Loaded;
+            comboBox.Loaded -= comboBox_LoadedForMaxLength;
         }
 
 
@@ -48,7 +48,7 @@ namespace Wellevia.Windows
         {
             if ( comboBox.Template == null )
             {
-                comboBox.Loaded += comboBox_Loaded2;
+                comboBox.Loaded += comboBox_LoadedForCharacterCasing;
                 return;
             }
             TextBox textBox = comboBox.Template.FindName( "PART_EditableTextBox", comboBox ) as TextBox;
@@ -56,14 +56,14 @@ namespace Wellevia.Windows
         }
 
         /// <summary>
-        /// Kept separate from comboBox_Loaded so that each deferred property detaches only its own
-        /// handler.
+        /// Kept separate from comboBox_LoadedForMaxLength so that each deferred property detaches
+        /// only its own handler.
         /// </summary>
-        private static void comboBox_Loaded2( object sender, RoutedEventArgs e )
+        private static void comboBox_LoadedForCharacterCasing( object sender, RoutedEventArgs e )
         {
             ComboBox comboBox = ( ComboBox ) e.Source;
             OnCharacterCasingChanged( comboBox, GetCharacterCasing( comboBox ) );
-            comboBox.Loaded -= comboBox_Loaded2;
+            comboBox.Loaded -= comboBox_LoadedForCharacterCasing;
         }
 
 
