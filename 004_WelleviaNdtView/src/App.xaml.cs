@@ -41,7 +41,7 @@ namespace Wellevia.NdtView
         /// <param name="e"></param>
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            // Spash
+            // Splash
             var window = new LogoWindow();
             window.VersionInfo = VersionInfo;
             window.Image = new BitmapImage(new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,  "Logo.png")));

@@ -11,7 +11,7 @@ using Wellevia.Windows.Controls;
 namespace Wellevia.NdtView
 {
     /// <summary>
-    /// DicomTagControl.xaml の相互作用ロジック
+    /// DicomTagsControl.xaml の相互作用ロジック
     /// </summary>
     public partial class DicomTagsControl : UserControl
     {
@@ -55,28 +55,28 @@ namespace Wellevia.NdtView
                     long value = (element.UserTag != 0L) ? element.UserTag : (long)element.Tag;
                     DicomTag tag = DicomTagTable.Instance.Find(value);
                     // Pixel Data (7FE0,0010) is left out of the list.
-                    if (tag != null && (long)tag.Code == 0x7FE00010L) {
+                    if (tag != null && tag.Code == (long)DicomTagType.PixelData) {
                         continue;
                     }
 
                     // For example, 0x00100020 gives group 0010 and element 0020, shown as
                     // "0010:0020".
-                    long id1 = value & 0xffff;
-                    long id2 = (value >> 16) & 0xffff;
+                    long element16 = value & 0xffff;
+                    long group16 = (value >> 16) & 0xffff;
                     // The counter grows at each group change, so BackGround alternates 0 and 1
                     // between groups. It restarts at each nesting level.
-                    if (groupNumber != id2) {
-                        groupNumber = id2;
+                    if (groupNumber != group16) {
+                        groupNumber = group16;
                         backGroundNumber++;
                     }
                     string detail = "";
                     List<object> children = null;
                     // Sequences and items (FFFE,E000) get children and no value text. An empty one
                     // gets null children.
-                    if (element.VR == DicomVRType.SQ || (long)element.Tag == 0xFFFEE000L) {
-                        DicomElement element3 = set.GetChildElement(element, true);
-                        if (element3 != null) {
-                            children = CreateItems(set, element3);
+                    if (element.VR == DicomVRType.SQ || element.Tag == DicomTagType.Item) {
+                        DicomElement child = set.GetChildElement(element, true);
+                        if (child != null) {
+                            children = CreateItems(set, child);
                         }
                     }
                     else {
@@ -85,11 +85,11 @@ namespace Wellevia.NdtView
                     }
 
                     object item = new {
-                        Number = String.Format("{0:x4}:{1:x4}", id2, id1),
+                        Number = String.Format("{0:x4}:{1:x4}", group16, element16),
                         VR = element.VR,
                         Element = (tag != null) ? tag.Name : null,
                         Detail = detail,
-                        IsOdd = (id2 % 2 != 0),
+                        IsOdd = (group16 % 2 != 0),
                         BackGround = backGroundNumber % 2,
                         Children = children,
                     };

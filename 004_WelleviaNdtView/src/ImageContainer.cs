@@ -28,10 +28,9 @@ namespace Wellevia.NdtView
             // share one scale.
             this.Image = set.GetImage(null, 0, 0, RasterByteOrder.Bgr, DicomGetImageFlags.AutoApplyModalityLut);
             this.Lut = new ImageLutEx(bitsStored);
-            // The tag read is BitsStored, not HighBit; datasets of 8 bits or fewer get the
-            // full-range default window instead of the stored one.
-            short? highBit = set.GetShortValue(set.FindFirstElement(DicomTagType.BitsStored));
-            if (highBit > 8)
+            // Datasets of 8 bits or fewer get the full-range default window instead of the stored
+            // one.
+            if (bitsStored > 8)
             {
                 this.Lut.FromDicomDataSet(set, this.Image);
             }
